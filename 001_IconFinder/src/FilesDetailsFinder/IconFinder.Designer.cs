@@ -1,0 +1,44 @@
+namespace FilesDetailsFinder
+{
+    partial class IconFInder
+    {
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary>
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Windows Form Designer generated code
+
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            // 
+            // IconFInder
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(540, 287);
+            this.Name = "IconFInder";
+            this.Opacity = 0D;
+            this.Text = "FilesDetailsFinder";
+            this.Load += new System.EventHandler(this.FIlesDetailsFinder_Load);
+            this.ResumeLayout(false);
+
+        }
+
+        #endregion
+    }
+}
