@@ -5,8 +5,7 @@ using System.Security.Principal;
 using System.Collections.Generic;
 using Dortatia.AppMonitoring;
 using Dortatia.BaseUtilities;
-using Dortatia.ConfigurationClient;
-using Dortatia.ConfigurationObjects;
+using IconFinder.DatabaseReader;
 using System.Reflection;
 
 
@@ -41,7 +40,7 @@ namespace Dortatia.IOManager
                 // An out parameter must be assigned before the call. The overload it calls then
                 // overwrites this value.
                 outputDirectory = string.Empty;
-                return Create(folderName.ToString(), out outputDirectory,  directoryType, IOOperationType.CreateDirectory);
+                return Create(folderName.ToString(), out outputDirectory,  directoryType, enumOperationType);
           }
 
           /// <summary>
@@ -53,6 +52,58 @@ namespace Dortatia.IOManager
           {
             string directoryName = string.Empty;
             return Create(folderName.ToString(), out directoryName, directoryType, enumOperationType);
+          }
+
+          /// <summary>
+          /// Create directory with a given name under the user session folder or the application folder
+          /// </summary>
+          /// <param name="folderName">specify directory name/ folder name</param>
+          /// <param name="outputDirectory">full path of the directory</param>
+          /// <param name="directoryType"></param>
+          /// <param name="enumOperationType"></param>
+          public static IOMessage Create(string folderName, out string outputDirectory, DirectoryType directoryType, IOOperationType enumOperationType)
+          {
+              IOMessage message = IOMessage.None;
+              outputDirectory = string.Empty;
+              try
+              {
+                  string rootFolderPath = directoryType == DirectoryType.Application ? IOSettings.ApplicationFolderPath : IOSettings.SessionFolderPath;
+                  outputDirectory = Path.Combine(rootFolderPath, folderName);
+
+                  // An existing folder is checked for the right to add to it; a missing one is created.
+                  message = Validate(outputDirectory, FileSystemRights.AppendData);
+                  if (message == IOMessage.DirectoryNotFound)
+                  {
+                      Directory.CreateDirectory(outputDirectory);
+                      message = IOMessage.Success;
+                  }
+              }
+              catch (UnauthorizedAccessException unAuthorizedEx)
+              {
+                  CErrorEvent error = new CErrorEvent();
+                  error.Exception = unAuthorizedEx;
+                  error.ClassName = MethodBase.GetCurrentMethod().DeclaringType.Name;
+                  error.ErrorId = 800021;
+                  error.ErrorType = ErrorTypes.Error;
+                  error.MethodInfo = MethodBase.GetCurrentMethod().Name;
+                  AppMonitor.PublishError(error);
+                  message = IOMessage.UnauthorizedAccess;
+              }
+              catch (Exception ex)
+              {
+                  CErrorEvent error = new CErrorEvent();
+                  error.Exception = ex;
+                  error.ClassName = MethodBase.GetCurrentMethod().DeclaringType.Name;
+                  error.ErrorId = 800022;
+                  error.ErrorType = ErrorTypes.Error;
+                  error.MethodInfo = MethodBase.GetCurrentMethod().Name;
+                  AppMonitor.PublishError(error);
+                  message = IOMessage.Exception;
+              }
+
+              if (IOUtility.IsMessageRequired(enumOperationType, message))
+                  IOUtility.ShowErrorMessage(message, outputDirectory);
+              return message;
           }
 
           /// <summary>

@@ -9,7 +9,6 @@ namespace Dortatia.IOManager
     using System.Xml.XPath;
     using System.Xml.Xsl;
     using Dortatia.AppMonitoring;
-    using Dortatia.Utilities;
 
     /// <summary>
     /// Static file helpers that report results as IOMessage values instead of throwing. Failures

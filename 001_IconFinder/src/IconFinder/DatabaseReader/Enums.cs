@@ -15,7 +15,8 @@ namespace IconFinder.DatabaseReader
         Archive,
         Instrumentation,
         AlwaysOnSecondaryDatabase,
-        Other
+        Other,
+        Master
     }
     #endregion
 }
