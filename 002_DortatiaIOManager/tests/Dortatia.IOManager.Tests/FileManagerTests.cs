@@ -31,7 +31,7 @@ namespace Dortatia.IOManager.Tests
             Assert.Equal(IOMessage.InvalidData, FileManager.Create(IOFolderName.CONSULTATION, IOFileType.PDF, null, out fileName, IOOperationType.None));
             Assert.Equal(string.Empty, fileName);
             Assert.Equal(IOMessage.EmptyInput, FileManager.Create("", new byte[1], IOOperationType.None));
-            Assert.Equal(IOMessage.EmptyInput, FileManager.Create(Path.GetTempFileName(), (byte[])null, IOOperationType.None));
+            Assert.Equal(IOMessage.EmptyInput, FileManager.Create(Path.Combine(Path.GetTempPath(), "unused.txt"), (byte[])null, IOOperationType.None));
             Assert.Equal(IOMessage.EmptyInput, FileManager.Create(null, "text", IOOperationType.None));
         }
 
@@ -52,6 +52,7 @@ namespace Dortatia.IOManager.Tests
             // Mono throws PlatformNotSupportedException from File.GetAccessControl.
             string file = Path.GetTempFileName();
             Assert.Equal(IOMessage.Exception, FileManager.IsValid(file, IOOperationType.None));
+            Assert.Equal(IOMessage.Exception, FileManager.IsValid(file));
             Assert.Equal(string.Empty, FileManager.ReadAllText(file, IOOperationType.None));
             Assert.Equal(IOMessage.Exception, FileManager.Delete(file, IOOperationType.None));
             Assert.True(File.Exists(file));
