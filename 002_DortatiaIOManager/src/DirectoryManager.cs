@@ -114,18 +114,18 @@ namespace Dortatia.IOManager
           /// <param name="showErrorMessage"></param>
           public static IOMessage Move(string source, string destination, bool showErrorMessage = false)
           {
-              // Only the destination is checked before moving. If that check returns anything
-              // other than Success, no move is attempted and the IsValid result is returned
-              // unchanged.
+              // Only the folder that will hold the destination is checked before moving. If that
+              // check returns anything other than Success, no move is attempted and the IsValid
+              // result is returned unchanged.
               IOMessage message = IOMessage.None;
               string directory = source;
-              //Validate destination directory 
-              message = IsValid(destination, IOOperationType.CreateDirectory, FileSystemRights.Write);
+              //Validate the parent folder of the destination
+              message = IsValid(Path.GetDirectoryName(destination), IOOperationType.CreateDirectory, FileSystemRights.Write);
 
               try
               {
-                  // Directory.Move runs only when the destination passed IsValid with Write
-                  // rights.
+                  // Directory.Move runs only when the destination's parent folder passed IsValid
+                  // with Write rights.
                   if (message == IOMessage.Success)
                       Directory.Move(source, destination);
                   else

@@ -41,7 +41,7 @@ namespace Dortatia.IOManager.Tests
 
             string source;
             DirectoryManager.Create(IOFolderName.TEMPDOCS, out source, DirectoryType.User, IOOperationType.None);
-            Assert.Equal(IOMessage.DirectoryNotFound, DirectoryManager.Move(source, missing));
+            Assert.Equal(IOMessage.DirectoryNotFound, DirectoryManager.Move(source, Path.Combine(missing, "TEMPDOCS")));
             Assert.True(Directory.Exists(source));
         }
 
