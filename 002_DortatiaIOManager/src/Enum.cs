@@ -227,7 +227,7 @@ namespace Dortatia.IOManager
     {
         /// <summary>
         /// Values are implicit ordinals, so inserting a member renumbers everything after it.
-        /// IsMessageRequired has no branch for CreateFileWithContent or None.
+        /// IsMessageRequired has no branch for None.
         /// </summary>
         CreateFile,
         CreateFileWithContent,

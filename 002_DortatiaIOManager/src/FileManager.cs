@@ -356,10 +356,9 @@ namespace Dortatia.IOManager
                 {
                     var accessContorl = File.GetAccessControl(fileName);
 
-                    // Any rights short of FullControl, as judged by IOUtility.CheckPermission,
-                    // yield DenyToWrite, even when bFileWriteCheck is false and only a read is
-                    // intended.
-                    if (HasPermissionOnFile(accessContorl, FileSystemRights.FullControl))
+                    // Writes are judged against FullControl and reads against Read, as judged by
+                    // IOUtility.CheckPermission; a failed check yields DenyToWrite.
+                    if (HasPermissionOnFile(accessContorl, bFileWriteCheck ? FileSystemRights.FullControl : FileSystemRights.Read))
                     {
                         var file = new FileInfo(fileName);
 
@@ -885,9 +884,9 @@ namespace Dortatia.IOManager
             IOMessage message = IOMessage.None;
             try
             {
-                // The validation type is AppendFile, which checks for writing, so read-only or
-                // locked files are left untouched.
-                message = IsValid(fileName, enumOperationType);
+                // Validated silently for writing, so read-only or locked files are left untouched;
+                // the result is shown once, below.
+                message = IsValid(fileName, IOOperationType.None, true);
 
                 if(message == IOMessage.Success)
                 {
@@ -900,6 +899,7 @@ namespace Dortatia.IOManager
                 {
                     streamWriter = File.CreateText(fileName);
                     streamWriter.WriteLine(data != null ? data : string.Empty);
+                    message = IOMessage.Success;
                 }               
             }
             catch (FileNotFoundException fileNotFoundException)
@@ -1004,10 +1004,10 @@ namespace Dortatia.IOManager
 
                 try
                 {
-                    // An existing, unlocked target is deleted first, because File.Move fails when
-                    // the destination already exists. The silent check avoids a message when the
-                    // target is simply missing.
-                    if (IsValid(target, IOOperationType.None) == IOMessage.Success) Delete(target, IOOperationType.DeleteFile);
+                    // An existing, unlocked target other than the source is deleted first, because
+                    // File.Move fails when the destination already exists. The silent check avoids a
+                    // message when the target is simply missing.
+                    if (!string.Equals(Path.GetFullPath(source), Path.GetFullPath(target), StringComparison.OrdinalIgnoreCase) && IsValid(target, IOOperationType.None) == IOMessage.Success) Delete(target, IOOperationType.DeleteFile);
 
                     var file = new FileInfo(target);
                     // Checked after the delete, so a folder that is not writable can leave the old

@@ -116,9 +116,9 @@ namespace Dortatia.IOManager
                 return true;
 
 
-            // This second CreateFile block is reached only when the first one did not match, so
-            // EmptyInput is the only result it adds.
-            if (enumOperationType == IOOperationType.CreateFile)
+            // Both create operations report the create results and EmptyInput; for CreateFile this
+            // block is reached only when the first one did not match, so it adds only EmptyInput.
+            if (enumOperationType == IOOperationType.CreateFile || enumOperationType == IOOperationType.CreateFileWithContent)
             {
                 if (!(message == IOMessage.Exception ||
                     message == IOMessage.FileInUse ||
@@ -210,8 +210,8 @@ namespace Dortatia.IOManager
                 return true;
 
             // The "All" operation kinds show every message, including Success and None, which
-            // ShowErrorMessage ignores. CreateFileWithContent and IOOperationType.None match no
-            // block and always return false.
+            // ShowErrorMessage ignores. IOOperationType.None matches no block and always returns
+            // false.
             if (enumOperationType == IOOperationType.AllDirectoryOperations ||
                 enumOperationType == IOOperationType.AllFileOperations)
                 showMsg = true;

@@ -35,6 +35,8 @@ namespace FilesDetailsFinder
                 List<DatabaseObject> dbObjectList = null;
                 long customerId = userReader.GetUserIdByCode(ApplicationContexts.CustomerCode);
                 DBSettings.LoadDatabases(customerId, out dbObjectList, out errorMessage);
+                if (!string.IsNullOrEmpty(errorMessage))
+                    GlobalVariables.logManager.LogMessage(errorMessage);
                 GlobalVariables.logManager.LogMessage("Total Configured Databases: " + dbObjectList.Count());
                 Console.WriteLine("Total Configured Databases: " + dbObjectList.Count());
 

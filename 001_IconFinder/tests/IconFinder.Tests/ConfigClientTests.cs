@@ -5,6 +5,7 @@ using Xunit;
 
 namespace IconFinder.Tests
 {
+    [Collection("ConfigClient")]
     public class ConfigClientTests
     {
         static ConfigKeys Key(long id, string name, string value, long parentId = 0, int isEncrypted = 0)
@@ -38,10 +39,12 @@ namespace IconFinder.Tests
             CacheAllConfigKeys(Key(1, "SERVER", EncrypDecrypt.Encrypt("reports01", true), isEncrypted: 1), Key(2, "PORT", "8080", 1), Key(3, "SCHEME", "https", 2), Key(4, "OTHER", "x"));
             ConfigValues config;
 
-            Assert.Equal(0, ConfigClient.GetValue("SERVER", " reports", "na ", out config));
+            Assert.Equal(0, ConfigClient.GetValue("server", " reports", "na ", out config));
             Assert.Equal(new[] { "SERVER", "PORT" }, config.Keys.Select(k => k.ConfigKey));
             Assert.Equal("reports01", config.Keys[0].ConfigValue);
             Assert.Equal("SCHEME", config.Keys[1].ChildKeys.Single().ConfigKey);
+            Assert.Equal(0, ConfigClient.GetValue("SERVER", "REPORTS", "NA", out config));
+            Assert.Equal("reports01", config.Keys[0].ConfigValue);
         }
 
         [Fact]
@@ -79,7 +82,7 @@ namespace IconFinder.Tests
             Assert.Equal(0, ConfigClient.Transform(config, ConfigType.DataBases, out result));
             var databases = ((IList<DatabaseObject>)result).Where(d => d.ConfigKey == "LIVE" || d.ConfigKey == "OLD").ToList();
             Assert.Equal(2, databases.Count);
-            Assert.Equal(new object[] { "live-connection", "Live data", DatabaseType.Production, true }, new object[] { databases[0].ConfigValue, databases[0].DisplayName, databases[0].Type, databases[0].Primary });
+            Assert.Equal(new object[] { "live-connection", "Live data", DatabaseType.Production, false }, new object[] { databases[0].ConfigValue, databases[0].DisplayName, databases[0].Type, databases[0].Primary });
             Assert.Equal(new object[] { "old-connection", "OLD", DatabaseType.Other, false }, new object[] { databases[1].ConfigValue, databases[1].DisplayName, databases[1].Type, databases[1].Primary });
             Assert.DoesNotContain((IList<DatabaseObject>)result, d => d.ConfigKey.EndsWith("DATABASE"));
 

@@ -19,6 +19,7 @@ namespace IconFinder.Tests
     /// Runs against the SQL Server stand-in on 127.0.0.1:14333 with the sample data
     /// (bash stubs/standin.sh start), and runs the program under Mono.
     /// </summary>
+    [Collection("ConfigClient")]
     public class ProgramTests
     {
         static readonly string Root = FindRoot(AppDomain.CurrentDomain.BaseDirectory);
@@ -122,7 +123,7 @@ namespace IconFinder.Tests
             string output = RunProgram(NewFolder(), NewFolder());
 
             Assert.Contains("Application Terminated with Error", output);
-            Assert.Contains("DBSettings.xml", Log());
+            Assert.Contains("The DBSettings.xml file is not exists.", Log());
         }
 
         [Fact]
@@ -144,6 +145,11 @@ namespace IconFinder.Tests
             Assert.Equal(0, DBSettings.LoadDatabases(1, out databases, out message));
             Assert.Equal(new[] { "ICONDB1", "ICONDB2" }, databases.Select(d => d.ConfigKey));
             Assert.Equal(new[] { true, false }, databases.Select(d => d.Primary));
+
+            Caching.RemoveCache(ConfigConstants.AllConfigCacheKey);
+            string value;
+            Assert.Equal(0, ConfigClient.GetValue("icondb2", out value, "databases", "na"));
+            Assert.Equal(ConnectionString("IconDb2"), value);
 
             GlobalVariables.ConnectionString = ConnectionString("NoSuchDatabase");
             Assert.Equal(832006, ConfigClient.GetValues("DATABASES", "NA", out configValues));

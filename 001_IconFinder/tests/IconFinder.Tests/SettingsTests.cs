@@ -6,6 +6,7 @@ using Xunit;
 
 namespace IconFinder.Tests
 {
+    [Collection("ConfigClient")]
     public class SettingsTests
     {
         [Fact]
@@ -23,6 +24,7 @@ namespace IconFinder.Tests
         [InlineData("<Databases PracticeCode=\"abc\"><Connectionstring>xyz</Connectionstring></Databases>", true, "")]
         [InlineData("<Settings PracticeCode=\"abc\"><Connectionstring>xyz</Connectionstring></Settings>", false, "The database configuration in DBSettings.xml file is not correct. Please contact System Administrator.")]
         [InlineData("<Databases PracticeCode=\"abc\"><Connectionstring> </Connectionstring></Databases>", false, "The connection string does not exists in DBSettings.xml file . Please contact System Administrator.")]
+        [InlineData("<Databases PracticeCode=\"abc\">", false, "The database configuration in DBSettings.xml file is not correct. Please contact System Administrator.")]
         [InlineData("<Databases><Connectionstring>xyz</Connectionstring></Databases>", false, "The practice code does not exists in DBSettings.xml file . Please contact System Administrator.")]
         public void ValidateDBSetting_NamesWhatIsMissing(string xml, bool valid, string expectedMessage)
         {

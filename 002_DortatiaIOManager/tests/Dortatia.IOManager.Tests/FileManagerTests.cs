@@ -62,7 +62,7 @@ namespace Dortatia.IOManager.Tests
         public void AppendText_CreatesAMissingFile()
         {
             string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Assert.Equal(IOMessage.FileNotFound, FileManager.AppendText(file, "line", IOOperationType.None));
+            Assert.Equal(IOMessage.Success, FileManager.AppendText(file, "line", IOOperationType.None));
             Assert.Equal("line" + System.Environment.NewLine, File.ReadAllText(file));
         }
 

@@ -12,7 +12,7 @@ namespace Dortatia.IOManager.Tests
         [InlineData(IOOperationType.ReadFile, new[] { IOMessage.Exception, IOMessage.UnauthorizedAccess, IOMessage.DirectoryNotFound })]
         [InlineData(IOOperationType.CreateDirectory, new[] { IOMessage.Exception, IOMessage.UnauthorizedAccess, IOMessage.DenyToCreateDirectories })]
         [InlineData(IOOperationType.DeleteDirectory, new[] { IOMessage.Exception, IOMessage.UnauthorizedAccess, IOMessage.DirectoryInUse, IOMessage.DenyToDeleteDirectories })]
-        [InlineData(IOOperationType.CreateFileWithContent, new IOMessage[0])]
+        [InlineData(IOOperationType.CreateFileWithContent, new[] { IOMessage.Exception, IOMessage.FileInUse, IOMessage.DenyToWrite, IOMessage.UnauthorizedAccess, IOMessage.DirectoryNotFound, IOMessage.EmptyInput })]
         [InlineData(IOOperationType.None, new IOMessage[0])]
         public void IsMessageRequired_ShowsOnlyTheOperationsResults(IOOperationType operation, IOMessage[] shown)
         {

@@ -116,9 +116,12 @@ namespace IconFinder.BAL
                         myCallback = new Image.GetThumbnailImageAbort(GetThumbnailImage);
                         // Forces 24x24 whatever the source size, so the aspect ratio is not kept;
                         // a 48x24 image is squashed to a square.
-                        objImage = objImage.GetThumbnailImage(24, 24, myCallback, IntPtr.Zero);
+                        using (Image sourceImage = objImage)
+                            objImage = sourceImage.GetThumbnailImage(24, 24, myCallback, IntPtr.Zero);
                         objImage.Save(stream, ImageFormat.Gif);
                         byte[] ImagetoBytes = stream.ToArray();
+                        objImage.Dispose();
+                        stream.Dispose();
 
                         //Insert into DB
                         //Logging

@@ -33,9 +33,10 @@ namespace IconFinder.Common
             DortatiaAppFolderPath = DortatiaAppFolderPath + "\\DortatiaEvolution\\Bin";
             string DBConfigFilePath = DortatiaAppFolderPath + "\\DBSettings.xml";
             string message;
-            // The message output is discarded, so on failure the caller sees only the returned
-            // string.
+            // On failure the message is logged, and the caller sees only the returned string.
             string ConnectionString = DatabaseReader.Utils.GetConfigConnectionString(true, DBConfigFilePath, out message);
+            if (!string.IsNullOrEmpty(message))
+                GlobalVariables.logManager.LogMessage(message);
             GlobalVariables.ConnectionString = ConnectionString;
             return ConnectionString;
         }

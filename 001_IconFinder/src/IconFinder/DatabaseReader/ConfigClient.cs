@@ -164,12 +164,20 @@ namespace IconFinder.DatabaseReader
                     }
                     return 0;
                 }
-                // On a cache miss the value is copied into the cache only when ConfigValue is set,
-                // and then the shared static error field is returned.
+                // On a cache miss the key is read through ConfigManager and the value is copied
+                // into the cache only when it is set; ConfigManager's status is returned.
                 if (!Caching.IsCacheExists(strKey))
                 {
                     ConfigManager ObjConfigManag = new ConfigManager();
                     ObjConfigManag.ConnectionString = ServerContext.ConfigManagerConnectionString;
+                    IList<ConfigValues> configValuesList;
+                    error = ObjConfigManag.Get(objConfigSettings, out configValuesList);
+                    ConfigKeys configKey = configValuesList.SelectMany(c => c.Keys).FirstOrDefault(k => k.ConfigKey == objConfigSettings.ConfigKey);
+                    if (configKey != null)
+                    {
+                        objConfigSettings.ConfigValue = configKey.ConfigValue;
+                        objConfigSettings.IsEncrypted = configKey.IsEncrypted;
+                    }
                     if (!string.IsNullOrEmpty(objConfigSettings.ConfigValue))
                     {
                         if (objConfigSettings.IsEncrypted == 1)
@@ -233,17 +241,15 @@ namespace IconFinder.DatabaseReader
                         ConfigValues config = allConfigValues.Find(s => s.ModuleName == moduleName && s.SubModuleName == subModuleName);
                         if (config != null && config.Keys != null && config.Keys.Count > 0)
                         {
-                            // This lookup uses the configkey exactly as passed, without
-                            // upper-casing, unlike the string overload.
-                            ConfigKeys key = config.Keys.Find(k => k.ConfigKey == configkey);
+                            // Config keys are compared upper-cased, like the string overload.
+                            ConfigKeys key = config.Keys.Find(k => k.ConfigKey == configkey.ToUpper().Trim());
                             if (key != null && !string.IsNullOrWhiteSpace(key.ConfigValue))
                             {
                                 if (key.IsEncrypted == 1)
                                 {
-                                    // The cached key object is decrypted in place, so later reads
-                                    // through the cache get the plain text with IsEncrypted still
-                                    // set to 1.
-                                    key.ConfigValue = EncrypDecrypt.Decrypt(key.ConfigValue, true);
+                                    // A copy is decrypted, so the cached key keeps its encrypted
+                                    // value for later reads.
+                                    key = new ConfigKeys { ConfigKeyId = key.ConfigKeyId, ConfigKey = key.ConfigKey, ConfigValue = EncrypDecrypt.Decrypt(key.ConfigValue, true), IsEncrypted = key.IsEncrypted, ParentConfigKeyId = key.ParentConfigKeyId, ChildKeys = key.ChildKeys };
                                 }
                                 objConfigValues.Keys.Add(key);
                                 List<ConfigKeys> childKeys = config.Keys.FindAll(k => k.ParentConfigKeyId == key.ConfigKeyId);
@@ -343,11 +349,11 @@ namespace IconFinder.DatabaseReader
                                     }
                                     break;
                                 case "PRIMARY":
-                                    // Primary is already true for any key with children, so this
-                                    // case cannot clear it.
-                                    if (!string.IsNullOrEmpty(childKey.ConfigValue) && childKey.ConfigValue == "1")
+                                    // Primary is true for any key with children unless this value
+                                    // says otherwise.
+                                    if (!string.IsNullOrEmpty(childKey.ConfigValue))
                                     {
-                                        databaseConnObj.Primary = true;
+                                        databaseConnObj.Primary = childKey.ConfigValue == "1";
                                     }
                                     break;
                             }

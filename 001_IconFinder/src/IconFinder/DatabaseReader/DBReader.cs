@@ -349,14 +349,14 @@ namespace IconFinder.DatabaseReader
             if (items.Length == 0)
                 return connectionString;
 
-            //Catalog[0], data source[1], user id[2], password[3], application name[4]
+            //Catalog[0], data source[1], user id[2], password[3], application name[4]; other keywords are kept as they are
             var itemList = new string[5];
             foreach (var item in items)
             {
-                var itemPair = item.Split('=');
+                var itemPair = item.Split(new[] { '=' }, 2);
                 if (itemPair.Length == 2)
                 {
-                    switch (itemPair[0].ToLower())
+                    switch (itemPair[0].Trim().ToLower())
                     {
                         case "initial catalog":
                             itemList[0] = itemPair[1].ToLower();
@@ -373,7 +373,9 @@ namespace IconFinder.DatabaseReader
                         case "application name":
                             itemList[4] = itemPair[1];
                             break;
-
+                        default:
+                            newConnectionString.Append(item + ";");
+                            break;
                     }
                 }
             }
@@ -399,29 +401,31 @@ namespace IconFinder.DatabaseReader
                 return errorMessage;
             }
 
-            var reader = new XmlTextReader(path);
-            reader.XmlResolver = null;
-            string practiceCode = string.Empty;
-            while (reader.Read())
+            using (var reader = new XmlTextReader(path))
             {
-                if (reader.NodeType == XmlNodeType.Element && reader.Name.ToUpper() == "CONNECTIONSTRING")
+                reader.XmlResolver = null;
+                string practiceCode = string.Empty;
+                while (reader.Read())
                 {
-                    isConnectionElement = true;
-                    continue;
-                }
-                if (reader.Name == "Databases" && reader.AttributeCount > 0)
-                {
-                    practiceCode = reader.GetAttribute("PracticeCode");
-                    if (!string.IsNullOrWhiteSpace(practiceCode))
+                    if (reader.NodeType == XmlNodeType.Element && reader.Name.ToUpper() == "CONNECTIONSTRING")
                     {
-                        ApplicationContexts.CustomerCode = EncrypDecrypt.Decrypt(reader.GetAttribute("PracticeCode"), true);
+                        isConnectionElement = true;
+                        continue;
                     }
-                    continue;
-                }
+                    if (reader.Name == "Databases" && reader.AttributeCount > 0)
+                    {
+                        practiceCode = reader.GetAttribute("PracticeCode");
+                        if (!string.IsNullOrWhiteSpace(practiceCode))
+                        {
+                            ApplicationContexts.CustomerCode = EncrypDecrypt.Decrypt(reader.GetAttribute("PracticeCode"), true);
+                        }
+                        continue;
+                    }
 
-                if (isConnectionElement && reader.NodeType == XmlNodeType.Text)
-                {
-                    return EncrypDecrypt.Decrypt(reader.Value, true);
+                    if (isConnectionElement && reader.NodeType == XmlNodeType.Text)
+                    {
+                        return EncrypDecrypt.Decrypt(reader.Value, true);
+                    }
                 }
             }
 

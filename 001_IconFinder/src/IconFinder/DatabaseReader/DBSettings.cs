@@ -19,9 +19,22 @@ namespace IconFinder.DatabaseReader
 
             string configfilepath = filePath;
 
-            // XDocument.Load throws when the file is missing or the XML is malformed, so the
-            // not-exists message is never produced here.
-            XDocument configDoucment = XDocument.Load(configfilepath);
+            // A missing file and malformed XML are reported through errorMessage.
+            XDocument configDoucment;
+            try
+            {
+                configDoucment = XDocument.Load(configfilepath);
+            }
+            catch (System.IO.IOException)
+            {
+                errorMessage = DBSettingFileDoesNotExist;
+                return false;
+            }
+            catch (System.Xml.XmlException)
+            {
+                errorMessage = DBSettingFileIsNotCorrect;
+                return false;
+            }
             // The root element must be named "Databases" exactly; a different name or case fails
             // the check.
             XElement dbSetting = configDoucment.Element("Databases");
@@ -190,15 +203,15 @@ namespace IconFinder.DatabaseReader
                     {
                         constructedConnectionStringSrv.Append(strobj[1].ToLower());
                     }
-                    // The value is matched against any source value, not only the value under the
-                    // same key.
-                    if (!dctSourceValues.ContainsKey(strobj[0].ToLower()) || !dctSourceValues.ContainsValue(constructedConnectionStringSrv.ToString()))
+                    // The value is matched against the source value under the same key.
+                    if (!dctSourceValues.ContainsKey(strobj[0].ToLower()) || dctSourceValues[strobj[0].ToLower()] != constructedConnectionStringSrv.ToString())
                     {
                         isSameConn = false;
                         break;
                     }
                     constructedConnectionStringSrv.Clear();
                 }
+                constructedConnectionStringSrv.Clear();
                 // Stops at the first candidate that matches; otherwise the result is the one for
                 // the last candidate.
                 if (isSameConn)
