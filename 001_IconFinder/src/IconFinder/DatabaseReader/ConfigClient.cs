@@ -33,13 +33,11 @@ namespace IconFinder.DatabaseReader
             {
                 if (string.IsNullOrWhiteSpace(moduleName))
                 {
-                    // 832003 means the module name is blank, and 832004 means the sub-module name
-                    // is blank.
-                    return 832003;
+                    return ErrorConstants.ModuleNameError;
                 }
                 if (string.IsNullOrWhiteSpace(subModuleName))
                 {
-                    return 832004;
+                    return ErrorConstants.SubModuleNameError;
                 }
                 ConfigSettings objConfigSettings = new ConfigSettings();
                 // Names are upper-cased and trimmed, so lookups ignore case and surrounding
@@ -75,15 +73,15 @@ namespace IconFinder.DatabaseReader
             }
             catch (FileNotFoundException)
             {
-                return 832007;
+                return ErrorConstants.DBSettingsFileNotFound;
             }
             catch (FormatException)
             {
-                return 832008;
+                return ErrorConstants.DecryptError;
             }
             catch (Exception)
             {
-                return 832005;
+                return ErrorConstants.ConfigClientException;
             }
         }
 
@@ -116,15 +114,15 @@ namespace IconFinder.DatabaseReader
             {
                 if (string.IsNullOrWhiteSpace(configkey))
                 {
-                    return 832001;
+                    return ErrorConstants.ConfigKeyError;
                 }
                 if (string.IsNullOrWhiteSpace(moduleName))
                 {
-                    return 832003;
+                    return ErrorConstants.ModuleNameError;
                 }
                 if (string.IsNullOrWhiteSpace(subModuleName))
                 {
-                    return 832004;
+                    return ErrorConstants.SubModuleNameError;
                 }
                 ConfigSettings objConfigSettings = new ConfigSettings();
                 objConfigSettings.ConfigKey = configkey.ToUpper().Trim();
@@ -138,9 +136,9 @@ namespace IconFinder.DatabaseReader
                 string strKey = objConfigSettings.ConfigKey + objConfigSettings.AppType + objConfigSettings.AppBuildVersion + objConfigSettings.ModuleName + objConfigSettings.SubModuleName;
                 // When the "AllConfigKeys" cache exists, the method always returns 0, even if the
                 // key was not found; in that case value stays empty.
-                if (Caching.IsCacheExists("AllConfigKeys"))
+                if (Caching.IsCacheExists(ConfigConstants.AllConfigCacheKey))
                 {
-                    allConfigValues = Caching.GetItem("AllConfigKeys") as List<ConfigValues>;
+                    allConfigValues = Caching.GetItem(ConfigConstants.AllConfigCacheKey) as List<ConfigValues>;
                     if (allConfigValues != null && allConfigValues.Count > 0)
                     {
                         ConfigValues config = allConfigValues.Find(s => s.ModuleName == objConfigSettings.ModuleName && s.SubModuleName == objConfigSettings.SubModuleName);
@@ -198,11 +196,11 @@ namespace IconFinder.DatabaseReader
             }
             catch (FileNotFoundException)
             {
-                return 832007;
+                return ErrorConstants.DBSettingsFileNotFound;
             }
             catch (Exception)
             {
-                return 832005;
+                return ErrorConstants.ConfigClientException;
             }
         }
 
@@ -218,24 +216,24 @@ namespace IconFinder.DatabaseReader
             {
                 if (string.IsNullOrWhiteSpace(configkey))
                 {
-                    return 832001;
+                    return ErrorConstants.ConfigKeyError;
                 }
                 if (string.IsNullOrWhiteSpace(moduleName))
                 {
-                    return 832003;
+                    return ErrorConstants.ModuleNameError;
                 }
                 if (string.IsNullOrWhiteSpace(subModuleName))
                 {
-                    return 832004;
+                    return ErrorConstants.SubModuleNameError;
                 }
                 moduleName = moduleName.ToUpper().Trim();
                 objConfigValues.ModuleName = moduleName;
                 subModuleName = subModuleName.ToUpper().Trim();
                 objConfigValues.SubModuleName = subModuleName;
                 objConfigValues.CustomerId = ServerContext.CustomerId;
-                if (Caching.IsCacheExists("AllConfigKeys"))
+                if (Caching.IsCacheExists(ConfigConstants.AllConfigCacheKey))
                 {
-                    allConfigValues = Caching.GetItem("AllConfigKeys") as List<ConfigValues>;
+                    allConfigValues = Caching.GetItem(ConfigConstants.AllConfigCacheKey) as List<ConfigValues>;
                     if (allConfigValues != null && allConfigValues.Count > 0)
                     {
                         ConfigValues config = allConfigValues.Find(s => s.ModuleName == moduleName && s.SubModuleName == subModuleName);
@@ -269,11 +267,11 @@ namespace IconFinder.DatabaseReader
             }
             catch (FileNotFoundException)
             {
-                return 832007;
+                return ErrorConstants.DBSettingsFileNotFound;
             }
             catch (Exception)
             {
-                return 832005;
+                return ErrorConstants.ConfigClientException;
             }
             // Returns 0 when no cache exists; the output then holds only the module names and no
             // keys.

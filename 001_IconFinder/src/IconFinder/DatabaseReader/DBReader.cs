@@ -92,7 +92,7 @@ namespace IconFinder.DatabaseReader
             }
             catch (Exception)
             {
-                errorCode = 832006;
+                errorCode = ErrorConstants.ConfigManagerException;
             }
             return errorCode;
         }
