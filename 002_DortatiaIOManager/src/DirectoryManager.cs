@@ -250,21 +250,21 @@ namespace Dortatia.IOManager
               int keepFiles = 0;
               if (configValues != null && configValues.Count > 0)
               {
-                  foreach (ConfigKeys CF in configValues[0].Keys)
+                  foreach (ConfigKeys key in configValues[0].Keys)
                   {
-                      switch (CF.ConfigKey.ToUpper())
+                      switch (key.ConfigKey.ToUpper())
                       {
                           case "KEEP FILES ON CLOSE":
                               // Only the value 1 keeps files. A missing, non-numeric or other
                               // value leaves keepFiles at 0 and the whole session folder is
                               // deleted.
-                              int.TryParse(CF.ConfigValue, out keepFiles);
+                              int.TryParse(key.ConfigValue, out keepFiles);
                               break;
                           case "FILELIST":
-                              FILELIST = CF.ConfigValue;
+                              FILELIST = key.ConfigValue;
                               break;
                           case "DIRECTORYLIST":
-                              DIRECTORYLIST = CF.ConfigValue;
+                              DIRECTORYLIST = key.ConfigValue;
                               break;
                       }
                   }
@@ -546,11 +546,11 @@ namespace Dortatia.IOManager
               {
                   // The ACL is read from the folder itself, and the decision is left to
                   // IOUtility.CheckPermission.
-                  DirectorySecurity DirInfo = Directory.GetAccessControl(path);
-                  if (DirInfo == null)
+                  DirectorySecurity dirSecurity = Directory.GetAccessControl(path);
+                  if (dirSecurity == null)
                       return false;
 
-                  granted = IOUtility.CheckPermission(DirInfo, permission);
+                  granted = IOUtility.CheckPermission(dirSecurity, permission);
               }
               catch (Exception ex)
               {

@@ -354,11 +354,11 @@ namespace Dortatia.IOManager
                 // callers cannot tell a missing argument from a missing file by this result alone.
                 if (string.IsNullOrEmpty(fileName) == false && File.Exists(fileName))
                 {
-                    var accessContorl = File.GetAccessControl(fileName);
+                    var accessControl = File.GetAccessControl(fileName);
 
                     // Writes are judged against FullControl and reads against Read, as judged by
                     // IOUtility.CheckPermission; a failed check yields DenyToWrite.
-                    if (HasPermissionOnFile(accessContorl, bFileWriteCheck ? FileSystemRights.FullControl : FileSystemRights.Read))
+                    if (HasPermissionOnFile(accessControl, bFileWriteCheck ? FileSystemRights.FullControl : FileSystemRights.Read))
                     {
                         var file = new FileInfo(fileName);
 
@@ -1267,7 +1267,7 @@ namespace Dortatia.IOManager
             /// stylesheet cannot be read, the result stays None and the generated name is still
             /// returned.
             /// </summary>
-            public static IOMessage XmlIntoHTML(string xslFile, string xmlFile, IOFolderName fodlerName, out string outHtmlFileName)
+            public static IOMessage XmlIntoHTML(string xslFile, string xmlFile, IOFolderName folderName, out string outHtmlFileName)
             {
                 IOMessage message = IOMessage.None;
                 outHtmlFileName = string.Empty;
@@ -1276,7 +1276,7 @@ namespace Dortatia.IOManager
                 {
                     // The name is reserved before the stylesheet is read, so a failed transform
                     // can leave an empty or partial file at outHtmlFileName.
-                    var generateMessage = FileManager.GenerateFile(fodlerName, IOFileType.HTML, out outHtmlFileName);
+                    var generateMessage = FileManager.GenerateFile(folderName, IOFileType.HTML, out outHtmlFileName);
 
                     if (generateMessage == IOMessage.Success)
                     {

@@ -1,6 +1,6 @@
 namespace FilesDetailsFinder
 {
-    partial class IconFInder
+    partial class IconFinder
     {
         /// <summary>
         /// Required designer variable.
@@ -26,15 +26,15 @@ namespace FilesDetailsFinder
         {
             this.SuspendLayout();
             // 
-            // IconFInder
+            // IconFinder
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(540, 287);
-            this.Name = "IconFInder";
+            this.Name = "IconFinder";
             this.Opacity = 0D;
             this.Text = "FilesDetailsFinder";
-            this.Load += new System.EventHandler(this.FIlesDetailsFinder_Load);
+            this.Load += new System.EventHandler(this.FilesDetailsFinder_Load);
             this.ResumeLayout(false);
 
         }

@@ -8,19 +8,19 @@ using IconFinder.DatabaseReader;
 
 namespace FilesDetailsFinder
 {
-    public partial class IconFInder : Form
+    public partial class IconFinder : Form
     {
         /// <summary>
         /// Icon Finder constructor
         /// </summary>
-        public IconFInder()
+        public IconFinder()
         {
             InitializeComponent();
         }
 
         #region Event Handlers - Controls
 
-        private void FIlesDetailsFinder_Load(object sender, EventArgs e)
+        private void FilesDetailsFinder_Load(object sender, EventArgs e)
         {
             try
             {

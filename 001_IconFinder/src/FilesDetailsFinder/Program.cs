@@ -24,7 +24,7 @@ namespace FilesDetailsFinder
             }
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new IconFInder());
+            Application.Run(new IconFinder());
         }
     }
 }

@@ -68,7 +68,7 @@ namespace IconFinder.BAL
         /// Abort callback used while creating thumbnails
         /// </summary>
         /// <returns></returns>
-        private bool GetThumbnailImage()
+        private bool ThumbnailCallback()
         {
 
             // Returning false tells GetThumbnailImage never to abort.
@@ -113,7 +113,7 @@ namespace IconFinder.BAL
                         objImage = FromFile(objFile.FullName);
                         stream = new MemoryStream();
                         //Resize Icon to 24 * 24
-                        myCallback = new Image.GetThumbnailImageAbort(GetThumbnailImage);
+                        myCallback = new Image.GetThumbnailImageAbort(ThumbnailCallback);
                         // Forces 24x24 whatever the source size, so the aspect ratio is not kept;
                         // a 48x24 image is squashed to a square.
                         using (Image sourceImage = objImage)

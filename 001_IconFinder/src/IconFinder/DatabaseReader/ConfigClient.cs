@@ -45,11 +45,11 @@ namespace IconFinder.DatabaseReader
                 objConfigSettings.ModuleName = moduleName.ToUpper().Trim();
                 objConfigSettings.SubModuleName = subModuleName.ToUpper().Trim();
                 objConfigSettings.CustomerId = ServerContext.CustomerId;
-                ConfigManager ObjConfigManag = new ConfigManager();
-                ObjConfigManag.ConnectionString = ServerContext.ConfigManagerConnectionString;
+                ConfigManager objConfigManager = new ConfigManager();
+                objConfigManager.ConnectionString = ServerContext.ConfigManagerConnectionString;
                 // The result from ConfigManager is returned as is, even when the list comes back
                 // empty.
-                long result = ObjConfigManag.Get(objConfigSettings, out objConfigValuesList);
+                long result = objConfigManager.Get(objConfigSettings, out objConfigValuesList);
                 if (objConfigValuesList.Count > 0)
                 {
                     for (int i = 0; i < objConfigValuesList.Count; i++)
@@ -166,10 +166,10 @@ namespace IconFinder.DatabaseReader
                 // into the cache only when it is set; ConfigManager's status is returned.
                 if (!Caching.IsCacheExists(strKey))
                 {
-                    ConfigManager ObjConfigManag = new ConfigManager();
-                    ObjConfigManag.ConnectionString = ServerContext.ConfigManagerConnectionString;
+                    ConfigManager objConfigManager = new ConfigManager();
+                    objConfigManager.ConnectionString = ServerContext.ConfigManagerConnectionString;
                     IList<ConfigValues> configValuesList;
-                    error = ObjConfigManag.Get(objConfigSettings, out configValuesList);
+                    error = objConfigManager.Get(objConfigSettings, out configValuesList);
                     ConfigKeys configKey = configValuesList.SelectMany(c => c.Keys).FirstOrDefault(k => k.ConfigKey == objConfigSettings.ConfigKey);
                     if (configKey != null)
                     {

@@ -27,7 +27,7 @@ namespace IconFinder.DatabaseReader
         /// <returns></returns>
         public long Get(ConfigSettings objConfigSettings, out IList<ConfigValues> objConfigValuesList)
         {
-            string storedProc = @" SELECT 
+            string query = @" SELECT 
 			 V.ID,
 			 V.[CONFIGKEY],    
              V.[CONFIGVALUE],    
@@ -60,7 +60,7 @@ namespace IconFinder.DatabaseReader
                     {
                         Connection = conn,
                         CommandType = CommandType.Text,
-                        CommandText = storedProc
+                        CommandText = query
                     };
                     cmd.Parameters.AddWithValue("@CustomerId", objConfigSettings.CustomerId);
                     IDataReader idReader = cmd.ExecuteReader();
@@ -248,12 +248,12 @@ namespace IconFinder.DatabaseReader
             var data = new DataSet();
             using (var conn = new SqlConnection(GlobalVariables.ConnectionString))
             {
-                var _iCmd = new SqlCommand("usp_GetCustomerInfoByCode", conn);
-                _iCmd.CommandType = CommandType.StoredProcedure;
-                _iCmd.Parameters.Add(new SqlParameter("@Code", code));
-                _iCmd.Parameters.Add(new SqlParameter("@RowInactive", rowInActive));
+                var cmd = new SqlCommand("usp_GetCustomerInfoByCode", conn);
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.Add(new SqlParameter("@Code", code));
+                cmd.Parameters.Add(new SqlParameter("@RowInactive", rowInActive));
 
-                var da = new SqlDataAdapter(_iCmd);
+                var da = new SqlDataAdapter(cmd);
                 da.Fill(data);
             }
             return data;
@@ -303,25 +303,25 @@ namespace IconFinder.DatabaseReader
 
         public static string GetDortatiaInstallationPath()
         {
-            string pininame = string.Empty;
+            string installationPath = string.Empty;
             GlobalVariables.logManager.LogMessage("Trying to get registry file.");
 
-            pininame = GetIniFilePath(
+            installationPath = GetIniFilePath(
                        Registry.LocalMachine,
                        @"SOFTWARE\NZEvolution",
                        @"SOFTWARE\Wow6432Node\NZEvolution",
                        "MAINDIR");
 
-            if (string.IsNullOrWhiteSpace(pininame))
+            if (string.IsNullOrWhiteSpace(installationPath))
             {
-                pininame = GetIniFilePath(
+                installationPath = GetIniFilePath(
                            Registry.LocalMachine,
                            @"SOFTWARE\QUAVITRA Evolution",
                            @"SOFTWARE\Wow6432Node\QUAVITRA Evolution",
                            "MAINDIR");
             }
-            GlobalVariables.logManager.LogMessage("Ini File Paht: " + pininame);
-            return pininame;
+            GlobalVariables.logManager.LogMessage("Ini File Paht: " + installationPath);
+            return installationPath;
         }
 
         #endregion

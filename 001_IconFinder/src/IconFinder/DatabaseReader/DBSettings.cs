@@ -20,10 +20,10 @@ namespace IconFinder.DatabaseReader
             string configfilepath = filePath;
 
             // A missing file and malformed XML are reported through errorMessage.
-            XDocument configDoucment;
+            XDocument configDocument;
             try
             {
-                configDoucment = XDocument.Load(configfilepath);
+                configDocument = XDocument.Load(configfilepath);
             }
             catch (System.IO.IOException)
             {
@@ -37,7 +37,7 @@ namespace IconFinder.DatabaseReader
             }
             // The root element must be named "Databases" exactly; a different name or case fails
             // the check.
-            XElement dbSetting = configDoucment.Element("Databases");
+            XElement dbSetting = configDocument.Element("Databases");
             if (dbSetting == null)
             {
                 errorMessage = DBSettingFileIsNotCorrect;
@@ -65,40 +65,40 @@ namespace IconFinder.DatabaseReader
         /// <summary>
         /// The outputs are set before the call and then overwritten by GetDatabasesByCustomer.
         /// </summary>
-        public static long LoadDatabases(long CustomerCode, out List<DatabaseObject> dataBaseConfigValues, out string errorMessage)
+        public static long LoadDatabases(long customerId, out List<DatabaseObject> dataBaseConfigValues, out string errorMessage)
         {
             dataBaseConfigValues = null;
             errorMessage = string.Empty;
-            return GetDatabasesByCustomer(CustomerCode, out dataBaseConfigValues, out errorMessage);
+            return GetDatabasesByCustomer(customerId, out dataBaseConfigValues, out errorMessage);
         }
 
         /// <summary>
-        /// get the Databases by customer code
+        /// get the Databases by customer id
         /// </summary>
-        /// <param name="CustomerCode"></param>
+        /// <param name="customerId"></param>
         /// <returns></returns>
 
-        private static long GetDatabasesByCustomer(long CustomerCode, out List<DatabaseObject> dataBaseConfigValues, out string errorMessage)
+        private static long GetDatabasesByCustomer(long customerId, out List<DatabaseObject> dataBaseConfigValues, out string errorMessage)
         {
             long statusValue = 0;
             errorMessage = string.Empty;
             // Sets the customer id in both contexts, so later config lookups run for this
             // customer.
-            ServerContext.CustomerId = ApplicationContexts.CustomerId = CustomerCode;
-            IList<ConfigValues> ConfigManagerConnectionStringlist = null;
+            ServerContext.CustomerId = ApplicationContexts.CustomerId = customerId;
+            IList<ConfigValues> configValuesList = null;
             DatabaseObject databaseConnObj = null;
             dataBaseConfigValues = new List<DatabaseObject>();
 
-            // A customer code of zero or below counts as unknown and returns status 1.
+            // A customer id of zero or below counts as unknown and returns status 1.
             if (ApplicationContexts.CustomerId > 0)
             {
                 // If GetValues fails, its status value is kept and the list it returns is empty,
                 // so the loop simply does not run.
-                statusValue = ConfigClient.GetValues("DATABASES", "NA", out ConfigManagerConnectionStringlist);
-                for (int i = 0; i < ConfigManagerConnectionStringlist.Count; i++)
+                statusValue = ConfigClient.GetValues("DATABASES", "NA", out configValuesList);
+                for (int i = 0; i < configValuesList.Count; i++)
                 {
                     // The instrumentation and secondary readable keys are left out of the result.
-                    List<ConfigKeys> lstFilteredKeys = ConfigManagerConnectionStringlist[i].Keys.FindAll(k => k.ConfigKey != "INSTRUMENTATIONDATABASE" && k.ConfigKey !="SECONDARYREADABLEDATABASE" );
+                    List<ConfigKeys> lstFilteredKeys = configValuesList[i].Keys.FindAll(k => k.ConfigKey != "INSTRUMENTATIONDATABASE" && k.ConfigKey !="SECONDARYREADABLEDATABASE" );
 
                     // bind the selected values
                     foreach (ConfigKeys key in lstFilteredKeys)
@@ -111,7 +111,7 @@ namespace IconFinder.DatabaseReader
                         // A key that has any child keys is marked Primary. Unlike
                         // TransformDatabases, this method does not read DISPLAYNAME or TYPE from
                         // the children.
-                        List<ConfigKeys> ChildKeys = ConfigManagerConnectionStringlist[i].Keys.FindAll(k => k.ParentConfigKeyId == key.ConfigKeyId);
+                        List<ConfigKeys> ChildKeys = configValuesList[i].Keys.FindAll(k => k.ParentConfigKeyId == key.ConfigKeyId);
                         if (ChildKeys != null && ChildKeys.Count > 0)
                         {
                             databaseConnObj.Primary = true;
@@ -136,7 +136,7 @@ namespace IconFinder.DatabaseReader
         {
             bool isSameConn = true;
             StringBuilder constructedConnectionStringSrv = new StringBuilder();
-            string[] soruceConnectionstramingSplit = null;
+            string[] sourceConnectionStringSplit = null;
             if (string.IsNullOrEmpty(ServerContext.ConfigManagerConnectionString))
             {
                 return false;
@@ -145,8 +145,8 @@ namespace IconFinder.DatabaseReader
             {
                 return false;
             }
-            soruceConnectionstramingSplit = ServerContext.ConfigManagerConnectionString.Split(';');
-            if (soruceConnectionstramingSplit.Length == 0)
+            sourceConnectionStringSplit = ServerContext.ConfigManagerConnectionString.Split(';');
+            if (sourceConnectionStringSplit.Length == 0)
             {
                 return false;
             }
@@ -162,12 +162,12 @@ namespace IconFinder.DatabaseReader
                 // a fresh comparison.
                 dctSourceValues = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                 isSameConn = true;
-                String[] targetConnectionstramingSplit = configClient.ConfigValue.Split(';');
-                if (targetConnectionstramingSplit.Length == 0)
+                String[] targetConnectionStringSplit = configClient.ConfigValue.Split(';');
+                if (targetConnectionStringSplit.Length == 0)
                 {
                     return false;
                 }
-                foreach (String str in soruceConnectionstramingSplit)
+                foreach (String str in sourceConnectionStringSplit)
                 {
                     String[] strobj = str.Split('=');
                     // Parts without exactly one "=" are ignored, for example empty trailing parts
@@ -188,7 +188,7 @@ namespace IconFinder.DatabaseReader
                     }
                 }
                 constructedConnectionStringSrv.Clear();
-                foreach (String strTar in targetConnectionstramingSplit)
+                foreach (String strTar in targetConnectionStringSplit)
                 {
                     String[] strobj = strTar.Split('=');
                     if (strobj.Length != 2)
