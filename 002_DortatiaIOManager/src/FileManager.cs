@@ -82,7 +82,7 @@ namespace Dortatia.IOManager
             // FileInUse is accepted here because the open below uses FileShare.ReadWrite and can
             // still read a file that another process holds open for writing. A successful read
             // resets the result to Success before the message check.
-            if (message == Dortatia.IOManager.IOMessage.Success || message == Dortatia.IOManager.IOMessage.FileInUse)
+            if (message == IOMessage.Success || message == IOMessage.FileInUse)
             {
                 try
                 {
@@ -94,7 +94,7 @@ namespace Dortatia.IOManager
                         }
                     }
 
-                    message = Dortatia.IOManager.IOMessage.Success;
+                    message = IOMessage.Success;
                 }
                 catch (DirectoryNotFoundException directoryException)
                 {
@@ -107,7 +107,7 @@ namespace Dortatia.IOManager
 
                     AppMonitor.PublishError(appError);
 
-                    message = Dortatia.IOManager.IOMessage.DirectoryNotFound;
+                    message = IOMessage.DirectoryNotFound;
                 }
                 catch (UnauthorizedAccessException unAuthorizedException)
                 {
@@ -120,7 +120,7 @@ namespace Dortatia.IOManager
 
                     AppMonitor.PublishError(appError);
 
-                    message = Dortatia.IOManager.IOMessage.UnauthorizedAccess;
+                    message = IOMessage.UnauthorizedAccess;
                 }
                 catch (Exception exception)
                 {
@@ -133,7 +133,7 @@ namespace Dortatia.IOManager
 
                     AppMonitor.PublishError(appError);
 
-                    message = Dortatia.IOManager.IOMessage.Exception;
+                    message = IOMessage.Exception;
                 }
 
                 if (IOUtility.IsMessageRequired(enumOperationType, message))
@@ -154,7 +154,7 @@ namespace Dortatia.IOManager
 
             // Unlike ReadAllText, only Success is accepted, so a file that another process holds
             // open returns null instead of its bytes.
-            if (message == Dortatia.IOManager.IOMessage.Success)
+            if (message == IOMessage.Success)
             {
                 try
                 {
@@ -171,7 +171,7 @@ namespace Dortatia.IOManager
 
                     AppMonitor.PublishError(appError);
 
-                    message = Dortatia.IOManager.IOMessage.DirectoryNotFound;
+                    message = IOMessage.DirectoryNotFound;
                 }
                 catch (UnauthorizedAccessException unAuthorizedException)
                 {
@@ -184,7 +184,7 @@ namespace Dortatia.IOManager
 
                     AppMonitor.PublishError(appError);
 
-                    message = Dortatia.IOManager.IOMessage.UnauthorizedAccess;
+                    message = IOMessage.UnauthorizedAccess;
                 }
                 catch (Exception exception)
                 {
@@ -197,7 +197,7 @@ namespace Dortatia.IOManager
 
                     AppMonitor.PublishError(appError);
 
-                    message = Dortatia.IOManager.IOMessage.Exception;
+                    message = IOMessage.Exception;
                 }
 
                 if (IOUtility.IsMessageRequired(enumOperationType, message))
@@ -216,7 +216,7 @@ namespace Dortatia.IOManager
 
             var message = IsValid(xmlFileName, enumOperationType);
 
-            if (message == Dortatia.IOManager.IOMessage.Success)
+            if (message == IOMessage.Success)
             {
                 try
                 {
@@ -240,7 +240,7 @@ namespace Dortatia.IOManager
 
                     AppMonitor.PublishError(appError);
 
-                    message = Dortatia.IOManager.IOMessage.DirectoryNotFound;
+                    message = IOMessage.DirectoryNotFound;
                 }
                 catch (UnauthorizedAccessException unAuthorizedException)
                 {
@@ -253,7 +253,7 @@ namespace Dortatia.IOManager
 
                     AppMonitor.PublishError(appError);
 
-                    message = Dortatia.IOManager.IOMessage.UnauthorizedAccess;
+                    message = IOMessage.UnauthorizedAccess;
                 }
                 catch (Exception exception)
                 {
@@ -266,7 +266,7 @@ namespace Dortatia.IOManager
 
                     AppMonitor.PublishError(appError);
                     
-                    message = Dortatia.IOManager.IOMessage.Exception;
+                    message = IOMessage.Exception;
                 }
 
                 if (IOUtility.IsMessageRequired(enumOperationType, message))
@@ -284,7 +284,7 @@ namespace Dortatia.IOManager
 
             try
             {
-                if (message == Dortatia.IOManager.IOMessage.Success)
+                if (message == IOMessage.Success)
                 {
                     File.Delete(filePath);
                 }
@@ -300,7 +300,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.DirectoryNotFound;
+                message = IOMessage.DirectoryNotFound;
             }
             catch (UnauthorizedAccessException unAuthorizedException)
             {
@@ -313,7 +313,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.UnauthorizedAccess;
+                message = IOMessage.UnauthorizedAccess;
             }
             catch (Exception exception)
             {
@@ -326,7 +326,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.Exception;
+                message = IOMessage.Exception;
             }
 
             // The message check runs for every outcome, including validation failures that never
@@ -347,7 +347,7 @@ namespace Dortatia.IOManager
         /// </summary>
         private static IOMessage Validate(string fileName, bool bFileWriteCheck)
         {
-            IOMessage message = Dortatia.IOManager.IOMessage.None;
+            IOMessage message = IOMessage.None;
             try
             {
                 // A null or empty name and a path that does not exist both end as FileNotFound, so
@@ -368,31 +368,31 @@ namespace Dortatia.IOManager
                         // may see it a second time from the caller.
                         if (bFileWriteCheck && file.IsReadOnly)
                         {
-                            message = Dortatia.IOManager.IOMessage.ReadOnlyAccess;
+                            message = IOMessage.ReadOnlyAccess;
                             IOUtility.ShowErrorMessage(message, file.FullName);
                         }
                         else if (IsFileInUse(fileName, bFileWriteCheck))
                         {
-                            message = Dortatia.IOManager.IOMessage.FileInUse;
+                            message = IOMessage.FileInUse;
                         }
                         else
                         {
-                            message = Dortatia.IOManager.IOMessage.Success;
+                            message = IOMessage.Success;
                         }
                     }
                     else
                     {
-                        message = Dortatia.IOManager.IOMessage.DenyToWrite;
+                        message = IOMessage.DenyToWrite;
                     }
                 }
                 else
                 {
-                    message = Dortatia.IOManager.IOMessage.FileNotFound;
+                    message = IOMessage.FileNotFound;
                 }
             }
             catch (UnauthorizedAccessException)
             {
-                message = Dortatia.IOManager.IOMessage.UnauthorizedAccess;
+                message = IOMessage.UnauthorizedAccess;
             }
             catch (Exception exception)
             {
@@ -405,7 +405,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.Exception;
+                message = IOMessage.Exception;
             }
 
             return message;
@@ -497,7 +497,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.Exception;
+                message = IOMessage.Exception;
             }
 
             return message;
@@ -556,7 +556,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.DirectoryNotFound;
+                message = IOMessage.DirectoryNotFound;
             }
             catch (UnauthorizedAccessException unAuthorizedException)
             {
@@ -569,7 +569,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.UnauthorizedAccess;
+                message = IOMessage.UnauthorizedAccess;
             }
             catch (IOException ioException)
             {
@@ -591,7 +591,7 @@ namespace Dortatia.IOManager
                     message = IOMessage.DiskDoesNotHaveEnoughSpace;
                 else
                 {
-                    message = Dortatia.IOManager.IOMessage.Exception;
+                    message = IOMessage.Exception;
                 }
             }
             catch (Exception exception)
@@ -606,7 +606,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.Exception;
+                message = IOMessage.Exception;
             }
 
             if (IOUtility.IsMessageRequired(enumOperationType, message))
@@ -649,7 +649,7 @@ namespace Dortatia.IOManager
                     // A missing target is allowed because the write creates it. Any other failure,
                     // such as ReadOnlyAccess or FileInUse, is returned at once without writing and
                     // without a second message.
-                    if (validateMessage != Dortatia.IOManager.IOMessage.Success && validateMessage != Dortatia.IOManager.IOMessage.FileNotFound) return validateMessage;
+                    if (validateMessage != IOMessage.Success && validateMessage != IOMessage.FileNotFound) return validateMessage;
 
                     File.WriteAllBytes(filePath, data);
                 }
@@ -665,7 +665,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.UnauthorizedAccess;
+                message = IOMessage.UnauthorizedAccess;
             }
             catch (DirectoryNotFoundException directoryException)
             {
@@ -678,7 +678,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.DirectoryNotFound;
+                message = IOMessage.DirectoryNotFound;
             }
             catch (IOException ioException)
             {
@@ -696,7 +696,7 @@ namespace Dortatia.IOManager
                     message = IOMessage.DiskDoesNotHaveEnoughSpace;
                 else
                 {
-                    message = Dortatia.IOManager.IOMessage.Exception;
+                    message = IOMessage.Exception;
                 }
             }
             catch (Exception exception)
@@ -710,7 +710,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.Exception;
+                message = IOMessage.Exception;
             }
 
             if (IOUtility.IsMessageRequired(enumOperationType, message))
@@ -750,7 +750,7 @@ namespace Dortatia.IOManager
                 if (message == IOMessage.Success)
                 {
                     var validateMessage = IsValid(filePath, enumOperationType, true);
-                    if (validateMessage != Dortatia.IOManager.IOMessage.Success && validateMessage != Dortatia.IOManager.IOMessage.FileNotFound) return validateMessage;
+                    if (validateMessage != IOMessage.Success && validateMessage != IOMessage.FileNotFound) return validateMessage;
 
                     // StreamWriter writes UTF-8 with no byte order mark by default.
                     using (var writer = new StreamWriter(filePath, false))
@@ -770,7 +770,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.DirectoryNotFound;
+                message = IOMessage.DirectoryNotFound;
             }
             catch (IOException ioException)
             {
@@ -786,7 +786,7 @@ namespace Dortatia.IOManager
                 if (ioException.Message.Contains("There is not enough space on the disk"))
                     message = IOMessage.DiskDoesNotHaveEnoughSpace;
                 else
-                    message = Dortatia.IOManager.IOMessage.Exception;
+                    message = IOMessage.Exception;
             }
             catch (Exception exception)
             {
@@ -799,7 +799,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.Exception;
+                message = IOMessage.Exception;
             }
 
             return message;
@@ -839,7 +839,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.DirectoryNotFound;
+                message = IOMessage.DirectoryNotFound;
             }
             catch (IOException ioException)
             {
@@ -855,7 +855,7 @@ namespace Dortatia.IOManager
                 if (ioException.Message.Contains("There is not enough space on the disk"))
                     message = IOMessage.DiskDoesNotHaveEnoughSpace;
                 else
-                    message = Dortatia.IOManager.IOMessage.Exception;
+                    message = IOMessage.Exception;
             }
             catch (Exception exception)
             {
@@ -868,7 +868,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.Exception;
+                message = IOMessage.Exception;
             }
 
             return message;
@@ -913,7 +913,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
                 
-                message = Dortatia.IOManager.IOMessage.FileNotFound;
+                message = IOMessage.FileNotFound;
             }
             catch (DirectoryNotFoundException directoryException)
             {
@@ -926,7 +926,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
                 
-                message = Dortatia.IOManager.IOMessage.DirectoryNotFound;
+                message = IOMessage.DirectoryNotFound;
             }
             catch (UnauthorizedAccessException unAuthorizedException)
             {
@@ -939,7 +939,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
                 
-                message = Dortatia.IOManager.IOMessage.UnauthorizedAccess;
+                message = IOMessage.UnauthorizedAccess;
             }
             catch (IOException ioException)
             {
@@ -955,7 +955,7 @@ namespace Dortatia.IOManager
                 if (ioException.Message.Contains("There is not enough space on the disk"))
                     message = IOMessage.DiskDoesNotHaveEnoughSpace;
                 else
-                    message = Dortatia.IOManager.IOMessage.Exception;
+                    message = IOMessage.Exception;
             }
             catch (Exception exception)
             {
@@ -968,7 +968,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.Exception;
+                message = IOMessage.Exception;
             }
             finally
             {
@@ -1027,7 +1027,7 @@ namespace Dortatia.IOManager
 
                     AppMonitor.PublishError(appError);
 
-                    message = Dortatia.IOManager.IOMessage.DirectoryNotFound;
+                    message = IOMessage.DirectoryNotFound;
                 }
                 catch (UnauthorizedAccessException unAuthorizedException)
                 {
@@ -1040,7 +1040,7 @@ namespace Dortatia.IOManager
 
                     AppMonitor.PublishError(appError);
 
-                    message = Dortatia.IOManager.IOMessage.UnauthorizedAccess;
+                    message = IOMessage.UnauthorizedAccess;
                 }
                 catch (IOException ioException)
                 {
@@ -1056,7 +1056,7 @@ namespace Dortatia.IOManager
                     if (ioException.Message.Contains("There is not enough space on the disk"))
                         message = IOMessage.DiskDoesNotHaveEnoughSpace;
                     else
-                        message = Dortatia.IOManager.IOMessage.Exception;
+                        message = IOMessage.Exception;
                 }
                 catch (Exception exception)
                 {
@@ -1069,7 +1069,7 @@ namespace Dortatia.IOManager
 
                     AppMonitor.PublishError(appError);
 
-                    message = Dortatia.IOManager.IOMessage.Exception;
+                    message = IOMessage.Exception;
                 }
 
                 if (IOUtility.IsMessageRequired(enumOperationType, message))
@@ -1102,7 +1102,7 @@ namespace Dortatia.IOManager
                     if (message == IOMessage.Success)
                     {
                         var validateMessage = IsValid(target, enumOperationType, true);
-                        if (validateMessage != Dortatia.IOManager.IOMessage.Success && validateMessage != Dortatia.IOManager.IOMessage.FileNotFound) return validateMessage;
+                        if (validateMessage != IOMessage.Success && validateMessage != IOMessage.FileNotFound) return validateMessage;
 
                         File.Copy(source, target, overwriteIfExists);
                     }
@@ -1119,7 +1119,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.FileNotFound;
+                message = IOMessage.FileNotFound;
             }
             catch (DirectoryNotFoundException directoryException)
             {
@@ -1132,7 +1132,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.DirectoryNotFound;
+                message = IOMessage.DirectoryNotFound;
             }
             catch (UnauthorizedAccessException unAuthorizedException)
             {
@@ -1145,7 +1145,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.UnauthorizedAccess;
+                message = IOMessage.UnauthorizedAccess;
             }
             catch (IOException ioException)
             {
@@ -1161,7 +1161,7 @@ namespace Dortatia.IOManager
                 if (ioException.Message.Contains("There is not enough space on the disk"))
                     message = IOMessage.DiskDoesNotHaveEnoughSpace;
                 else
-                    message = Dortatia.IOManager.IOMessage.Exception;
+                    message = IOMessage.Exception;
             }
             catch (Exception exception)
             {
@@ -1174,7 +1174,7 @@ namespace Dortatia.IOManager
 
                 AppMonitor.PublishError(appError);
 
-                message = Dortatia.IOManager.IOMessage.Exception;
+                message = IOMessage.Exception;
             }
             // Copy returns its result without going through IOUtility's message step.
             return message;

@@ -14,7 +14,7 @@ namespace FilesDetailsFinder
         {
             if (args.Length > 0)
             {
-                GlobalVariables.ImgDirectory = args[0].ToString();
+                GlobalVariables.ImgDirectory = args[0];
             }
             else
             {

@@ -154,7 +154,7 @@ namespace IconFinder.BAL
                     catch (Exception ex)
                     {
                         //Logging
-                        GlobalVariables.logManager.LogMessage("File Skipped(Error in Processing) :" + ex.Message.ToString(), ex, Dortatia.Global.LogManager.LogType.Error);
+                        GlobalVariables.logManager.LogMessage("File Skipped(Error in Processing) :" + ex.Message, ex, Dortatia.Global.LogManager.LogType.Error);
                     }
                 }
             }

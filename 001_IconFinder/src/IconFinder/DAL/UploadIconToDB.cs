@@ -37,7 +37,7 @@ namespace IconFinder.DAL
                   SQLReaderObj.Read();
                   // count(*) always returns one row, so HasRows holds for every query that
                   // succeeds.
-                  return Convert.ToInt64(SQLReaderObj.GetValue(ordinal)) > 0 ? true : false;
+                  return Convert.ToInt64(SQLReaderObj.GetValue(ordinal)) > 0;
               }
           }
           // Reached only when no row comes back.

@@ -218,8 +218,7 @@ namespace IconFinder.DatabaseReader
         private GetActiveLicensedUsers ObjGetActiveUsers = new GetActiveLicensedUsers();
         public long GetUserIdByCode(string code)
         {
-            long id = ObjGetActiveUsers.GetCustomerIdByCode(code);
-            return id;
+            return ObjGetActiveUsers.GetCustomerIdByCode(code);
         }
     }
 
@@ -294,9 +293,6 @@ namespace IconFinder.DatabaseReader
             {
                 value = (string)sk1.GetValue(keyName);
             }
-
-            if (value == null)
-                return value;
 
             return value;
         }

@@ -17,13 +17,11 @@ namespace IconFinder.DatabaseReader
         {
             errorMessage = string.Empty;
 
-            string configfilepath = filePath;
-
             // A missing file and malformed XML are reported through errorMessage.
             XDocument configDocument;
             try
             {
-                configDocument = XDocument.Load(configfilepath);
+                configDocument = XDocument.Load(filePath);
             }
             catch (System.IO.IOException)
             {
